@@ -1,0 +1,7 @@
+using UnityEngine;
+
+public class GameSettings
+{
+    [HideInInspector]
+    public const string GameSceneName = "Kioku";
+}
