@@ -332,13 +332,13 @@ public class ChartManager : MonoBehaviour
                         }).AddTo(this);
                         // Firebase シナリオ解禁数増加
                         FirebaseManager.WatchAd("Chart", "PieceUnlock");
-                        var message = $"シナリオ解禁数が増えました。（{GameManager.Storage.MuseumUnlockCount}/{3}）";
-                        Dialog.ShowAsObservable(_canvas, message, "はい").Subscribe();
                         // A reward always sets the tokens back to the maximum of 3 rather than
                         // adding to them.
                         GameManager.Storage.PieceUnlockCount = 3;
                         SingletonMonoBehaviour<GameManager>.Instance.SaveStorage();
                         _txtFooter.text = $"条件を達成するとシナリオを解禁することができます（{GameManager.Storage.PieceUnlockCount}/{3}）";
+                        var message = $"シナリオ解禁数が増えました。（{GameManager.Storage.PieceUnlockCount}/{3}）";
+                        Dialog.ShowAsObservable(_canvas, message, "はい").Subscribe();
                     });
                 });
             }

@@ -1,8 +1,6 @@
 using System;
-using DG.Tweening;
 using UniRx;
 using UnityEngine;
-using UnityEngine.EventSystems;
 using UnityEngine.UI;
 
 public class EventChart : MonoBehaviour

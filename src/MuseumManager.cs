@@ -6,6 +6,18 @@ using UnityEngine;
 using UnityEngine.UI;
 
 /// <summary>
+/// The chapter an entry belongs to; other values are chapter numbers.
+/// </summary>
+public enum Chapter {
+    Tutorial = -1
+}
+
+public enum Route {
+    Normal,
+    DeadEnd
+}
+
+/// <summary>
 /// One gallery entry; IsUnlock is the saved state, and whether its condition is met is worked out
 /// when asked.
 /// </summary>

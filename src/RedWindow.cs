@@ -46,9 +46,15 @@ public class RedWindow : MonoBehaviour {
     }
 
     public void ChangeNormalWindow() {
+        DefaultWindowObject.SetActive( true );
+        RedWindowObject.SetActive( false );
+        IsRedWindow = false;
     }
 
     public void ChangeRedWindow() {
+        DefaultWindowObject.SetActive( false );
+        RedWindowObject.SetActive( true );
+        IsRedWindow = true;
     }
 
     void EnableAnswerWindow() {

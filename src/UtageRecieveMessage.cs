@@ -1,13 +1,14 @@
 using System;
 using System.Collections;
 using System.Linq;
-using DG.Tweening;
 using GoogleMobileAds;
 using UniRx;
 using UniRx.Triggers;
 using Utage;
 using UnityEngine;
+using UnityEngine.Events;
 using UnityEngine.SceneManagement;
+using UnityEngine.UI;
 
 /// <summary>
 /// Receives engine commands by message: OnDoCommand runs each command and OnWait tells the engine
@@ -20,6 +21,8 @@ public class UtageRecieveMessage : MonoBehaviour
     [SerializeField] AdvEngineStarter _enginStarter;
     [SerializeField] UtageUguiTitle _title;
     [SerializeField] UtageUguiLoadWait _loadWait;
+    // 名前入力欄
+    [SerializeField] InputField _inputField;
 
     // 赤窓コンポーネント
     [SerializeField] RedWindow RedWindowComponent;
@@ -232,6 +235,18 @@ public class UtageRecieveMessage : MonoBehaviour
 
     void InputFileld(AdvCommandSendMessage command)
     {
+        _inputField.gameObject.SetActive(true);
+
+        // The command keeps waiting until editing ends.
+        UnityAction<string> onEndEdit = null;
+        onEndEdit = text =>
+        {
+            _inputField.onEndEdit.RemoveListener(onEndEdit);
+            OnEndEditInputFiled(command.Arg2, text);
+            _inputField.gameObject.SetActive(false);
+            command.IsWait = false;
+        };
+        _inputField.onEndEdit.AddListener(onEndEdit);
     }
 
     void OnEndEditInputFiled(string paramName, string text)
@@ -307,6 +322,7 @@ public class UtageRecieveMessage : MonoBehaviour
         // Recorded so that OnEndScenario can choose the scene after a dead end.
         _endedChapterNumber = chapterNumber;
         _isDeadEnded = true;
+        DataManager.ChapterNumber = chapterNumber;
         SceneManager.LoadScene("deadend");
     }
 
