@@ -180,7 +180,7 @@ namespace Player
             Fill(redWindow, ("Engine", engine), ("MainGame", mainGame), ("DefaultWindowObject", Image("DefaultWindow", red.transform, Sprite("window_normal")).gameObject),
                 ("RedWindowObject", Image("RedMessageWindow", red.transform, Sprite("window_red"), false).gameObject), ("Popup", popup),
                 ("CanvasPopupFilter", filter), ("animator", red.AddComponent<Animator>()),
-                ("MessageWindowButton", Button("MessageWindowButton", red.transform, null, redWindow.TapedAnswerWindow, false).gameObject));
+                ("MessageWindowButton", MessageWindowButton(red.transform, redWindow)));
 
             var chapter = Obj("ChapterStart");
             var panel = Obj("ChapterPanel", chapter.transform, false);
@@ -202,6 +202,7 @@ namespace Player
             var hintIcon = Add<HintIcon>(receiver, ("icon", Image("HintIconImage", receiver.transform, null).gameObject),
                 ("HideColor", new Color(1, 1, 1, 0)), ("ShowColor", Color.white));
             var inputField = Obj("InputField", null, false).AddComponent<InputField>();
+            inputField.gameObject.AddComponent<Image>().sprite = Sprite("input_field");
             Add<UtageRecieveMessage>(receiver, ("engine", engine), ("_enginStarter", starter), ("_title", title), ("_loadWait", loadWait),
                 ("RedWindowComponent", redWindow), ("ChapterStartComponent", chapterStart), ("LocationNameComponent", locationName),
                 ("ChangeSceneComponent", Obj("ChangeScene").AddComponent<ChangeScene>()), ("HintIconComponent", hintIcon), ("_inputField", inputField));
@@ -212,6 +213,13 @@ namespace Player
             grayOut.AddComponent<SampleCharacterGrayOutControllerRecieveMessage>();
             Set(Wired<SampleJumpButton>("JumpButton", null, "ジャンプ", c => c.OnClickJump), "scenarioLabel", "*テスト");
             Add<SampleCheckUnity56Newer>(Obj("SampleCheckUnity56Newer"), ("engine", engine));
+        }
+
+        static GameObject MessageWindowButton(Transform parent, RedWindow redWindow)
+        {
+            var button = Button("MessageWindowButton", parent, null, redWindow.TapedAnswerWindow, false);
+            button.gameObject.AddComponent<Image>().sprite = Sprite("message_window");
+            return button.gameObject;
         }
 
         static readonly Sprite[] HintButtonSprites = Sprites("hint_button0", "hint_button1");
