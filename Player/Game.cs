@@ -125,6 +125,6 @@ namespace Player
             return output.ToString();
         }
 
-        static string Path(GameObject o) => o.transform.parent == null ? o.name : Path(o.transform.parent.gameObject) + "/" + o.name;
+        public static string Path(GameObject o) => o.transform.parent == null ? o.name : Path(o.transform.parent.gameObject) + "/" + o.name;
     }
 }

@@ -52,7 +52,8 @@ public sealed class Session : IDisposable
         GameManager.Instance.SaveStorage();
     }
 
-    public static T Find<T>(string name) => GameObject.Find(name).GetComponent<T>();
+    /// <summary>The component on the active object whose path ends so.</summary>
+    public static T Get<T>(string path) => PlayerLoop.LiveObjects().Last(o => ("/" + Game.Path(o)).EndsWith("/" + path)).GetComponent<T>();
 
     public void Dispose() => Console.SetError(_stderr);
 }
