@@ -55,13 +55,13 @@ namespace Player
             var transitioner = Add<Transitioner>(fade, ("_image", image));
             Add<FadeManager>(fade, ("_transitioner", transitioner));
             Obj("AdManager").AddComponent<AdManager>();
-            Obj("FirebaseManager").AddComponent<FirebaseManager>();
             return Obj("DialogCanvas").transform;
         }
 
         static void Title()
         {
             Managers();
+            Obj("FirebaseManager").AddComponent<FirebaseManager>();
             var logo = Obj("LogoCanvas");
             Add<NextButton>(logo, ("SceneName", "title"));
             Image("Logo", logo.transform, Sprite("logo"));
