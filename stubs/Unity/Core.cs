@@ -24,7 +24,6 @@ namespace UnityEngine
         public static bool operator !=(Color x, Color y) => !x.Equals(y);
         public override bool Equals(object o) => o is Color c && c.r == r && c.g == g && c.b == b && c.a == a;
         public override int GetHashCode() => (r, g, b, a).GetHashCode();
-        public override string ToString() => $"RGBA({r:F3}, {g:F3}, {b:F3}, {a:F3})";
     }
 
     public struct Vector3
@@ -37,7 +36,6 @@ namespace UnityEngine
     public static class Time
     {
         public static float deltaTime => PlayerLoop.DeltaTime;
-        public static float time => (float)PlayerLoop.time;
     }
 
     public static class Input

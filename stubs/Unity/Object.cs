@@ -46,7 +46,6 @@ namespace UnityEngine
         public Transform transform { get; }
         public bool activeSelf => self;
         public bool activeInHierarchy => self && (transform.parent == null || transform.parent.gameObject.activeInHierarchy);
-        public PlayerLoop.SceneData Scene => scene;
 
         public void SetActive(bool value)
         {

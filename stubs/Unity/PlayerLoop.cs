@@ -49,7 +49,7 @@ namespace UnityEngine
             time = frameCount * (double)DeltaTime;
             Input.down = Input.pending;
             Input.pending = false;
-            var behaviours = LiveObjects(true).SelectMany(o => o.components).OfType<Behaviour>().ToList();
+            var behaviours = LiveObjects().SelectMany(o => o.components).OfType<Behaviour>().ToList();
             foreach (var b in behaviours.Where(b => !b.started && Runs(b)).ToList())
             {
                 b.started = true;
@@ -85,11 +85,11 @@ namespace UnityEngine
             Application.internetReachability = NetworkReachability.ReachableViaLocalAreaNetwork;
         }
 
-        /// <summary>The objects of the loaded scenes, depth first; active ones only unless asked.</summary>
-        public static IEnumerable<GameObject> LiveObjects(bool activeOnly = true)
+        /// <summary>The active objects of the loaded scenes, depth first.</summary>
+        public static IEnumerable<GameObject> LiveObjects()
         {
             IEnumerable<GameObject> Walk(GameObject o) =>
-                activeOnly && !o.self ? Enumerable.Empty<GameObject>() : new[] { o }.Concat(o.transform.children.ToList().SelectMany(c => Walk(c.gameObject)));
+                !o.self ? Enumerable.Empty<GameObject>() : new[] { o }.Concat(o.transform.children.ToList().SelectMany(c => Walk(c.gameObject)));
             return new[] { dontDestroyOnLoad }.Concat(scenes).ToList().SelectMany(s => s.roots.ToList()).SelectMany(Walk).Where(o => !o.destroyed);
         }
 
@@ -356,7 +356,6 @@ namespace UnityEngine
                 case WaitForSeconds _: return time + 1e-6 >= co.until;
                 case CustomYieldInstruction c: return !c.keepWaiting;
                 case Coroutine other: return other.done;
-                case AsyncOperation op: return op.isDone;
                 default: return true;
             }
         }
