@@ -21,7 +21,7 @@ public class UtageRecieveMessage : MonoBehaviour
     [SerializeField] AdvEngineStarter _enginStarter;
     [SerializeField] UtageUguiTitle _title;
     [SerializeField] UtageUguiLoadWait _loadWait;
-    // 名前入力欄
+    // 入力欄
     [SerializeField] InputField _inputField;
 
     // 赤窓コンポーネント
@@ -322,6 +322,7 @@ public class UtageRecieveMessage : MonoBehaviour
         // Recorded so that OnEndScenario can choose the scene after a dead end.
         _endedChapterNumber = chapterNumber;
         _isDeadEnded = true;
+        // デッドエンド画面に章を渡す
         DataManager.ChapterNumber = chapterNumber;
         SceneManager.LoadScene("deadend");
     }
