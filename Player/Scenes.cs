@@ -234,11 +234,6 @@ namespace Player
             return panel;
         }
 
-        static void Fill(object target, params (string field, object value)[] fields)
-        {
-            foreach (var (field, value) in fields) Set(target, field, value);
-        }
-
         static void DeadEndScene()
         {
             var dialogCanvas = Managers();

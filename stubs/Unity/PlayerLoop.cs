@@ -145,7 +145,7 @@ namespace UnityEngine
         internal static void Refresh(GameObject root)
         {
             if (building > 0 || root.scene == null || root.destroyed) return;
-            foreach (var o in new[] { root }.Concat(Descendants(root)).ToList())
+            foreach (var o in Tree(root).ToList())
             {
                 foreach (var b in o.components.OfType<Behaviour>().ToList())
                 {
@@ -160,8 +160,9 @@ namespace UnityEngine
             }
         }
 
-        static IEnumerable<GameObject> Descendants(GameObject o) =>
-            o.transform.children.SelectMany(c => new[] { c.gameObject }.Concat(Descendants(c.gameObject)));
+        /// <summary>The object and all below it, depth first.</summary>
+        internal static IEnumerable<GameObject> Tree(GameObject o) =>
+            new[] { o }.Concat(o.transform.children.SelectMany(c => Tree(c.gameObject)));
 
         internal static void SetScene(GameObject o, SceneData scene)
         {
@@ -272,7 +273,7 @@ namespace UnityEngine
         internal static void DestroyNow(GameObject root)
         {
             if (root == null) return;
-            var all = new[] { root }.Concat(Descendants(root)).ToList();
+            var all = Tree(root).ToList();
             foreach (var b in all.SelectMany(o => o.components).OfType<Behaviour>().ToList())
             {
                 if (b.enableSent) { b.enableSent = false; Send(b, "OnDisable", null); }

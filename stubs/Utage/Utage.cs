@@ -163,8 +163,7 @@ namespace Utage
             else JumpScenario(label);
         }
 
-        IEnumerable<T> GetComponentsInChildren<T>() => Tree(gameObject).SelectMany(o => o.components).OfType<T>();
-        static IEnumerable<GameObject> Tree(GameObject o) => new[] { o }.Concat(o.transform.children.SelectMany(c => Tree(c.gameObject)));
+        IEnumerable<T> GetComponentsInChildren<T>() => PlayerLoop.Tree(gameObject).SelectMany(o => o.components).OfType<T>();
 
         void Update()
         {
