@@ -110,16 +110,19 @@ namespace Player
             return "";
         }
 
-        /// <summary>Every active Text, every active Image with a sprite, and (off) after a button that can't be used.</summary>
+        /// <summary>Every active Text, every active Image with a sprite, (off) after a button that can't be used, and the
+        /// colour of the Text or Image where it isn't opaque white.</summary>
         public static string Show()
         {
             var output = new StringBuilder();
             foreach (var o in PlayerLoop.LiveObjects())
             {
                 var line = "";
-                if (o.GetComponent<Text>() is Text text && text.enabled) line += ": " + text.text.Replace("\n", "\\n");
-                if (o.GetComponent<Image>() is Image image && image.enabled && image.sprite != null) line += $" [{image.sprite.name}]";
+                Graphic shown = null;
+                if (o.GetComponent<Text>() is Text text && text.enabled) (line, shown) = (line + ": " + text.text.Replace("\n", "\\n"), text);
+                if (o.GetComponent<Image>() is Image image && image.enabled && image.sprite != null) (line, shown) = (line + $" [{image.sprite.name}]", shown ?? image);
                 if (o.GetComponent<Selectable>() is Selectable selectable && !selectable.interactable) line += " (off)";
+                if (shown != null && shown.color != Color.white) line += " #" + string.Concat(new[] { shown.color.r, shown.color.g, shown.color.b, shown.color.a }.Select(c => ((int)Math.Round(c * 255)).ToString("X2")));
                 if (line != "") output.AppendLine(Path(o) + line);
             }
             return output.ToString();

@@ -9,11 +9,15 @@ namespace Player
         {
             Console.OutputEncoding = System.Text.Encoding.UTF8;
             var game = new Game();
+            var line = Console.ReadLine();
+            // "net" lines typed before any other line take effect before the title loads.
+            for (; line != null && line.Trim().StartsWith("net "); line = Console.ReadLine()) Console.Write(game.Execute(line));
             game.Start();
-            string line;
-            while (!game.Quit && (line = Console.ReadLine()) != null)
+            while (line != null)
             {
                 Console.Write(game.Execute(line));
+                if (game.Quit) break;
+                line = Console.ReadLine();
             }
         }
     }
