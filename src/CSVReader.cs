@@ -75,14 +75,18 @@ public class CSVReader
                         }
                         else
                         {
-                            if (oneRowData.Count == 0 && string.Empty.Equals(character.ToString().Trim()))
+                            if (oneRowData.Count == 0 && oneData.Length == 0 && string.Empty.Equals(character.ToString().Trim()))
                             {
                                 //文頭に空文字列を挿入しない
                                 //改行コードをSplitで区切った時に解析できなくなるため、この処理を入れている
                                 return parsedData;
                             }
 
-                            oneData.Append(character);
+                            // A final line break ends the row and is not added to the text.
+                            if (character != '\n' && character != '\r')
+                            {
+                                oneData.Append(character);
+                            }
                             oneRowData.Add(oneData.ToString());
                             parsedData.Add(oneRowData);
                             return parsedData;

@@ -30,8 +30,8 @@ public class ChartManager : MonoBehaviour
     }
 
     /// <summary>
-    /// Every entry in PieceChapters needs a row here, because ChapterSelected dereferences the Find
-    /// result without a null check.
+    /// Every entry in PieceChapters needs a row here: ChapterSelected unlocks only the chapters
+    /// listed.
     /// </summary>
     internal static readonly List<PieceReleaseCondition> PieceReleaseConditions = new List<PieceReleaseCondition>()
     {
@@ -272,9 +272,14 @@ public class ChartManager : MonoBehaviour
         if (!GameManager.Storage.ProgressDataList.Find(p => p.ChapterNumber == data.ChapterNumber).IsUnlock)
         {
             var pieceCondition = PieceReleaseConditions.Find(c => c.ChapterNumber == data.ChapterNumber);
+            // 特別編のほかに解禁できるチャプターはない
+            if (pieceCondition == null)
+            {
+                return;
+            }
             // 解禁条件を満たしているか
             int checkChapter = PieceReleaseConditions.Find(c => c.ChapterNumber == data.ChapterNumber).DeadEndChapterNumber;
-            var isReleasable = GameManager.Storage.ProgressDataList.Find(p => p.ChapterNumber == checkChapter).IsDeadEnd || (pieceCondition.IsClearCondition() && IsNormalCleared);
+            var isReleasable = (!pieceCondition.IsClearCondition() && GameManager.Storage.ProgressDataList.Find(p => p.ChapterNumber == checkChapter).IsDeadEnd) || (pieceCondition.IsClearCondition() && IsNormalCleared);
             // 解禁可能ならピース解禁
             if (PieceChapters.Contains(data.ChapterNumber) && isReleasable && 0 < GameManager.Storage.PieceUnlockCount)
             {
@@ -302,7 +307,7 @@ public class ChartManager : MonoBehaviour
                 .Subscribe(_ =>
                 {
                     // Interstitial ads are held off while the reward video plays and are allowed
-                    // again 5 seconds after it finishes.
+                    // again 5 seconds after it finishes, or at once if it fails.
                     SingletonMonoBehaviour<AdManager>.Instance.CanShowInterstital = false;
                     SingletonMonoBehaviour<AdManager>.Instance.GoogleAds.RewardVideo.ShowRewardMovieAsObservable()
                     .DoOnError(error =>
@@ -339,7 +344,7 @@ public class ChartManager : MonoBehaviour
                         _txtFooter.text = $"条件を達成するとシナリオを解禁することができます（{GameManager.Storage.PieceUnlockCount}/{3}）";
                         var message = $"シナリオ解禁数が増えました。（{GameManager.Storage.PieceUnlockCount}/{3}）";
                         Dialog.ShowAsObservable(_canvas, message, "はい").Subscribe();
-                    });
+                    }, error => SingletonMonoBehaviour<AdManager>.Instance.CanShowInterstital = true);
                 });
             }
         }
@@ -420,7 +425,7 @@ public class ChartManager : MonoBehaviour
                                     label = $"*特別編{i}正解ルート";
                                 }
                                 SingletonMonoBehaviour<GameManager>.Instance.CallScenario(CallScenario.Mode.StartLabel, label);
-                            });
+                            }, error => SingletonMonoBehaviour<AdManager>.Instance.CanShowInterstital = true);
                         });
                     });
                 });

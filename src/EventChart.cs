@@ -63,7 +63,7 @@ public class EventChart : MonoBehaviour
 					// This expects a progress entry for the dead-end chapter, and Find returning
 					// null would throw here.
 					var progressData = GameManager.Storage.ProgressDataList.Find(p => p.ChapterNumber == condition.DeadEndChapterNumber);
-					if (progressData.IsDeadEnd)
+					if (!condition.IsClearCondition() && progressData.IsDeadEnd)
 					{
 						_txtCondition.color = Color.white;
 					}

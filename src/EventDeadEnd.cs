@@ -52,7 +52,7 @@ public class EventDeadEnd : MonoBehaviour
 				dialog.OnClickYesAsObservable.Subscribe(_ =>
 				{
 					// Interstitials are suppressed during the reward video and come back 5 seconds
-					// after the reward.
+					// after the reward, or at once if it fails.
 					AdManager.Instance.CanShowInterstital = false;
 					AdManager.Instance.GoogleAds.RewardVideo.ShowRewardMovieAsObservable()
 					.DoOnError(error =>
@@ -95,7 +95,7 @@ public class EventDeadEnd : MonoBehaviour
 						}
 
 						GameManager.Instance.CallScenario(CallScenario.Mode.StartLabel, label);
-					});
+					}, error => AdManager.Instance.CanShowInterstital = true);
 		         });
 			});
 		}

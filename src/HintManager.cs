@@ -51,9 +51,9 @@ public class HintManager : SingletonMonoBehaviour<HintManager> {
 
                                    if (hint != null) {
                                        if (0 < hint.Level) {
-                                           // Level n uses sprite n-1, so the list needs at least
-                                           // as many sprites as the highest level.
-                                           ButtonImage.sprite = HintButtonImages[hint.Level - 1];
+                                           // Any level seen uses the last sprite, as ShowHint and
+                                           // HintIcon do.
+                                           ButtonImage.sprite = HintButtonImages.Last();
                                        } else if (hint.Level == 0) {
                                            ButtonImage.sprite = HintButtonImages.First();
                                        }
@@ -122,7 +122,7 @@ public class HintManager : SingletonMonoBehaviour<HintManager> {
     // ヒントボタンが押された時のメソッド
     public void OnHintButton() {
         // Interstitials are blocked while the hint flow runs; ShowHint unblocks them 5 s after
-        // success.
+        // success, and a No or a failed video at once.
         SingletonMonoBehaviour<AdManager>.Instance.CanShowInterstital = false;
 
         var hint = GameManager.Storage.HintDataList[DataManager.ChapterNumber]; // ヒントデータの取得
@@ -144,6 +144,7 @@ public class HintManager : SingletonMonoBehaviour<HintManager> {
         if (_dialogCanvas) {
             // Shows a confirmation first; the reward video starts only after "Yes".
             Dialog.ShowAsObservable(_dialogCanvas, message, "はい", "いいえ")
+                  .Do(dialog => dialog.OnClickNoAsObservable.Subscribe(_ => { SingletonMonoBehaviour<AdManager>.Instance.CanShowInterstital = true; }))
                   .SelectMany(dialog => dialog.OnClickYesAsObservable)
                   .Subscribe(__ => {
                       SingletonMonoBehaviour<AdManager>.Instance.GoogleAds.RewardVideo.ShowRewardMovieAsObservable()
@@ -166,7 +167,7 @@ public class HintManager : SingletonMonoBehaviour<HintManager> {
 
                                                                       Dialog.ShowAsObservable(_dialogCanvas, errorMessage, "OK").Subscribe();
                                                                   })
-                                                       .Subscribe(_ => { ShowHint(); });
+                                                       .Subscribe(_ => { ShowHint(); }, error => { SingletonMonoBehaviour<AdManager>.Instance.CanShowInterstital = true; });
                   });
         } else {
             // With no dialog canvas the video plays straight away, and error dialogs get a null
@@ -189,7 +190,7 @@ public class HintManager : SingletonMonoBehaviour<HintManager> {
 
                                                             Dialog.ShowAsObservable(_dialogCanvas, errorMessage, "OK").Subscribe();
                                                         })
-                                             .Subscribe(_ => { ShowHint(); });
+                                             .Subscribe(_ => { ShowHint(); }, error => { SingletonMonoBehaviour<AdManager>.Instance.CanShowInterstital = true; });
         }
     }
 }

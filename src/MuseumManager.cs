@@ -208,6 +208,9 @@ public class MuseumManager : MonoBehaviour {
 
                                                                    Dialog.ShowAsObservable(_canvas, message, "はい")
                                                                          .Subscribe();
+                                                               }, error => {
+                                                                   // 失敗したらすぐにインタースティシャル広告を表示可能に
+                                                                   SingletonMonoBehaviour<AdManager>.Instance.CanShowInterstital = true;
                                                                });
                           });
                 }

@@ -108,6 +108,18 @@ public class ChartTests
     }
 
     [Fact]
+    public void ChapterZerosDeadEndReleasesNoPieceAndALockedChapterThatIsNoPieceStaysShut()
+    {
+        using var session = OpenChart(s => (s.ProgressDataList[0].IsDeadEnd, s.ProgressDataList[12].IsCompleted) = (true, true));
+        session.Run("tap Tab1");
+        Assert.Equal(ChartManager.TitleColor, Session.Get<Text>("Chapter32/Condition").color);
+        session.Run("tap Chapter32", "tap Tab2", "tap Chapter12");
+        Assert.DoesNotContain("Dialog", session.Show());
+        Assert.DoesNotContain("Exception", session.Log);
+        Assert.DoesNotContain("now at", session.Log);
+    }
+
+    [Fact]
     public void WithNoTokensLeftARewardVideoRefillsThem()
     {
         using var session = OpenChart(s => (s.PieceUnlockCount, s.MuseumUnlockCount) = (0, 1));
@@ -119,6 +131,22 @@ public class ChartTests
         Assert.Contains("WatchPlace=Chart WatchAction=PieceUnlock", session.Log);
         Assert.Equal(3, Session.Storage.PieceUnlockCount);
         Assert.False(Session.Storage.ProgressDataList[25].IsUnlock);
+    }
+
+    [Fact]
+    public void AFailedRewardVideoInTheChartAllowsInterstitialsAgain()
+    {
+        using (var session = OpenChart(s => s.PieceUnlockCount = 0))
+        {
+            Assert.Contains("Title: 電波状況をお確かめください", session.Run("tap Tab1", "tap Chapter25", "net off", "tap Yes", "show"));
+            Assert.True(AdManager.Instance.CanShowInterstital);
+        }
+        using (var session = OpenChart(s => (s.ProgressDataList[1].IsUnlock, s.ProgressDataList[1].IsDeadEnd, s.HintDataList[1].Level) = (true, true, 2)))
+        {
+            Assert.Contains("Title: 電波状況をお確かめください", session.Run("tap Chapter1", "net off", "tap Yes", "show"));
+            Assert.True(AdManager.Instance.CanShowInterstital);
+            Assert.DoesNotContain("Exception", session.Log);
+        }
     }
 
     [Fact]

@@ -61,12 +61,16 @@ public class DeadEndTests
     }
 
     [Fact]
-    public void AFailedVideoShowsWhyAndChangesNothing()
+    public void ADeclinedOrFailedVideoShowsWhyChangesNothingAndAllowsInterstitialsAgain()
     {
         using (var session = AtDeadEnd(3))
         {
+            session.Run("tap HintButton", "tap No");
+            Assert.True(AdManager.Instance.CanShowInterstital);
             Assert.Contains("Title: 電波状況をお確かめください", session.Run("net off", "tap HintButton", "tap Yes", "show"));
             Assert.Equal(0, Session.Storage.HintDataList[3].Level);
+            Assert.True(AdManager.Instance.CanShowInterstital);
+            Assert.DoesNotContain("Exception", session.Log);
         }
         using (var session = AtDeadEnd(3, null, "net off"))
         {
@@ -113,6 +117,12 @@ public class DeadEndTests
             session.Run("tap Yes");
             Assert.Contains("AdvEngine: now at *chapter11", session.Log);
         }
+        using (var session = AtDeadEnd(3, s => s.HintDataList[3].Level = 2))
+        {
+            Assert.Contains("Title: 電波状況をお確かめください", session.Run("net off", "tap RetryButton", "tap Yes", "show"));
+            Assert.True(AdManager.Instance.CanShowInterstital);
+            Assert.DoesNotContain("Exception", session.Log);
+        }
     }
 
     [Fact]
@@ -121,7 +131,7 @@ public class DeadEndTests
         using var session = new Session();
         session.Save(s => (s.HintDataList[2].Level, s.HintDataList[3].Level) = (1, 2));
         session.Run("tap TestButton", "adv Command=SendMessage Arg1=Chapter Arg2=2");
-        Assert.Contains("HintButton [hint_button0]", session.Show());
+        Assert.Contains("HintButton [hint_button1]", session.Show());
         Assert.Contains("HintIconImage [hint_button1]", session.Run("adv Command=SendMessage Arg1=HintIcon Arg2=true", "show"));
         session.Run("adv Command=SendMessage Arg1=Chapter Arg2=3");
         Assert.Contains("HintButton [hint_button1]", session.Show());

@@ -20,6 +20,8 @@ public class LaunchTests
         Assert.Equal(new[] { "3", "4" }, rows[1]);
         Assert.Equal(new[] { "5", "" }, rows[2]);
         Assert.Equal(3, rows.Count);
+        Assert.Equal(new[] { "a", "b" }, CSVReader.ParseCSV("a,b\n")[0]);
+        Assert.Equal(new[] { "abc" }, Assert.Single(CSVReader.ParseCSV("abc\n")));
     }
 
     [Fact]
