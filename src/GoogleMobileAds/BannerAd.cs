@@ -23,7 +23,7 @@ namespace GoogleMobileAds
 			_bannerView?.Destroy();
 
 			//広告の設定
-			_bannerView = new BannerView(UnitAdIdAndroid, AdSize.SmartBanner, AdPosition.Bottom);
+			_bannerView = new BannerView(UnitAdId, AdSize.SmartBanner, AdPosition.Bottom);
 
 			//広告のイベント登録
 			_bannerView.OnAdLoaded += this.HandleOnAdLoaded;

@@ -12,6 +12,8 @@ namespace GoogleMobileAds
 	{
 		protected readonly string UnitAdIdiOS;
 		protected readonly string UnitAdIdAndroid;
+		// 実行中のプラットフォームの広告ユニットID
+		protected string UnitAdId => Application.platform == RuntimePlatform.IPhonePlayer ? UnitAdIdiOS : UnitAdIdAndroid;
 		protected Subject<Unit> _showRequest;
 
 		public virtual bool IsLoaded { get; private set; }

@@ -30,7 +30,7 @@ namespace GoogleMobileAds {
             _interstitial = null;
 
             // リクエスト生成
-            _interstitial = new GoogleMobileAds.Api.InterstitialAd(UnitAdIdAndroid);
+            _interstitial = new GoogleMobileAds.Api.InterstitialAd(UnitAdId);
 
             _interstitial.OnAdLoaded           += HandleOnAdLoaded;
             _interstitial.OnAdFailedToLoad     += HandleOnAdFailedToLoad;

@@ -34,7 +34,7 @@ namespace GoogleMobileAds {
             // AdMob広告初期化
             var request = new AdRequest.Builder().AddTestDevice("TEST_DEVICE_ID").Build();
 
-            _rewardBasedVideoAd.LoadAd(request, UnitAdIdAndroid);
+            _rewardBasedVideoAd.LoadAd(request, UnitAdId);
         }
 
         private void HandleOnAdStared(object sender, EventArgs args) {
