@@ -205,7 +205,7 @@ public class ChartManager : MonoBehaviour
             if(!GameManager.Storage.ProgressDataList.Find(p => p.ChapterNumber == 10).IsUnlock)
             {
                 GameManager.Storage.ProgressDataList.Find(p => p.ChapterNumber == 10).IsUnlock = true;
-                SingletonMonoBehaviour<GameManager>.Instance.SaveStorage();
+                GameManager.Instance.SaveStorage();
             }
         }
 
@@ -220,7 +220,7 @@ public class ChartManager : MonoBehaviour
             if (!GameManager.Storage.ProgressDataList.Find(p => p.ChapterNumber == 16).IsUnlock)
             {
                 GameManager.Storage.ProgressDataList.Find(p => p.ChapterNumber == 16).IsUnlock = true;
-                SingletonMonoBehaviour<GameManager>.Instance.SaveStorage();
+                GameManager.Instance.SaveStorage();
             }
         }
 
@@ -292,10 +292,10 @@ public class ChartManager : MonoBehaviour
                     // The token is spent only after the player confirms, and the save follows
                     // right after.
                     GameManager.Storage.PieceUnlockCount--;
-                    SingletonMonoBehaviour<GameManager>.Instance.SaveStorage();
+                    GameManager.Instance.SaveStorage();
                     // Firebase 特別編開始
                     FirebaseManager.WatchAd("Chart", "ChapterStart");
-                    SingletonMonoBehaviour<GameManager>.Instance.CallScenario(CallScenario.Mode.StartLabel, data.Label);
+                    GameManager.Instance.CallScenario(CallScenario.Mode.StartLabel, data.Label);
                 });
             }
             else if (GameManager.Storage.PieceUnlockCount <= 0)
@@ -308,8 +308,8 @@ public class ChartManager : MonoBehaviour
                 {
                     // Interstitial ads are held off while the reward video plays and are allowed
                     // again 5 seconds after it finishes, or at once if it fails.
-                    SingletonMonoBehaviour<AdManager>.Instance.CanShowInterstital = false;
-                    SingletonMonoBehaviour<AdManager>.Instance.GoogleAds.RewardVideo.ShowRewardMovieAsObservable()
+                    AdManager.Instance.CanShowInterstital = false;
+                    AdManager.Instance.GoogleAds.RewardVideo.ShowRewardMovieAsObservable()
                     .DoOnError(error =>
                     {
                         var message = string.Empty;
@@ -333,18 +333,18 @@ public class ChartManager : MonoBehaviour
                         Observable.Timer(TimeSpan.FromSeconds(5))
                         .Subscribe(t => 
                         {
-                            SingletonMonoBehaviour<AdManager>.Instance.CanShowInterstital = true;
+                            AdManager.Instance.CanShowInterstital = true;
                         }).AddTo(this);
                         // Firebase シナリオ解禁数増加
                         FirebaseManager.WatchAd("Chart", "PieceUnlock");
                         // A reward always sets the tokens back to the maximum of 3 rather than
                         // adding to them.
                         GameManager.Storage.PieceUnlockCount = 3;
-                        SingletonMonoBehaviour<GameManager>.Instance.SaveStorage();
+                        GameManager.Instance.SaveStorage();
                         _txtFooter.text = $"条件を達成するとシナリオを解禁することができます（{GameManager.Storage.PieceUnlockCount}/{3}）";
                         var message = $"シナリオ解禁数が増えました。（{GameManager.Storage.PieceUnlockCount}/{3}）";
                         Dialog.ShowAsObservable(_canvas, message, "はい").Subscribe();
-                    }, error => SingletonMonoBehaviour<AdManager>.Instance.CanShowInterstital = true);
+                    }, error => AdManager.Instance.CanShowInterstital = true);
                 });
             }
         }
@@ -378,14 +378,14 @@ public class ChartManager : MonoBehaviour
                             {
                                 dialog2.OnClickYesAsObservable.Subscribe(_2 =>
                                 {
-                                    SingletonMonoBehaviour<GameManager>.Instance.CallScenario(CallScenario.Mode.StartLabel, data.Label);
+                                    GameManager.Instance.CallScenario(CallScenario.Mode.StartLabel, data.Label);
                                 });
                             });
                         });
                         dialog.OnClickYesAsObservable.Subscribe(_ =>
                         {
-                            SingletonMonoBehaviour<AdManager>.Instance.CanShowInterstital = false;
-                            SingletonMonoBehaviour<AdManager>.Instance.GoogleAds.RewardVideo.ShowRewardMovieAsObservable()
+                            AdManager.Instance.CanShowInterstital = false;
+                            AdManager.Instance.GoogleAds.RewardVideo.ShowRewardMovieAsObservable()
                             .DoOnError((error) =>
                             {
                                 var message = string.Empty;
@@ -407,7 +407,7 @@ public class ChartManager : MonoBehaviour
                                 Observable.Timer(TimeSpan.FromSeconds(5))
                                 .Subscribe(t =>
                                 {
-                                    SingletonMonoBehaviour<AdManager>.Instance.CanShowInterstital = true;
+                                    AdManager.Instance.CanShowInterstital = true;
                                 }).AddTo(this);
                                 // Firebase 正解ルート開始
                                 FirebaseManager.WatchAd("Chart", "TrueChapterStart");
@@ -424,8 +424,8 @@ public class ChartManager : MonoBehaviour
                                     var i = FoxChapters.ToList().IndexOf(data.ChapterNumber) + 1;
                                     label = $"*特別編{i}正解ルート";
                                 }
-                                SingletonMonoBehaviour<GameManager>.Instance.CallScenario(CallScenario.Mode.StartLabel, label);
-                            }, error => SingletonMonoBehaviour<AdManager>.Instance.CanShowInterstital = true);
+                                GameManager.Instance.CallScenario(CallScenario.Mode.StartLabel, label);
+                            }, error => AdManager.Instance.CanShowInterstital = true);
                         });
                     });
                 });
@@ -435,7 +435,7 @@ public class ChartManager : MonoBehaviour
                 CheckNewScinarioStart(() => {
                     // Firebase シナリオ開始
                     FirebaseManager.WatchAd("Chart", "ChapterStart");
-                    SingletonMonoBehaviour<GameManager>.Instance.CallScenario(CallScenario.Mode.StartLabel, data.Label);
+                    GameManager.Instance.CallScenario(CallScenario.Mode.StartLabel, data.Label);
                 });
             }
         }

@@ -1,3 +1,4 @@
+using GoogleMobileAds;
 using UnityEngine;
 using UnityEngine.SceneManagement;
 using UniRx;
@@ -8,7 +9,7 @@ public class CloseScene : MonoBehaviour
 
     public void OnCloseScene()
     {
-        SingletonMonoBehaviour<GoogleMobileAds.FadeManager>.Instance.Transitioner.FadeIn(0.5f)
+        FadeManager.Instance.Transitioner.FadeIn(0.5f)
         .DoOnCompleted(() =>
         {
             // An empty _sceneName closes the active scene.
@@ -17,7 +18,7 @@ public class CloseScene : MonoBehaviour
             // fade-out is concatenated.
             SceneManager.UnloadSceneAsync(sceneName).AsAsyncOperationObservable().Subscribe();
         })
-        .Concat(SingletonMonoBehaviour<GoogleMobileAds.FadeManager>.Instance.Transitioner.FadeOut(0.5f))
+        .Concat(FadeManager.Instance.Transitioner.FadeOut(0.5f))
         .Subscribe();
     }
 }

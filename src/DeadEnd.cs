@@ -85,6 +85,6 @@ public class DeadEnd : MonoBehaviour {
         // Reaching this screen marks the chapter as a dead end and saves at once; this is the
         // state that the bonus-chapter unlocks and the correct-route offer check.
         GameManager.Storage.ProgressDataList.Find(p => p.ChapterNumber == DataManager.ChapterNumber).IsDeadEnd = true;
-        SingletonMonoBehaviour<GameManager>.Instance.SaveStorage();
+        GameManager.Instance.SaveStorage();
     }
 }

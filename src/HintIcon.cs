@@ -34,8 +34,8 @@ public class HintIcon : MonoBehaviour {
             // Only the first and last button sprites are used here: the first for unseen, the last
             // for any other level.
             hintImage.sprite = hint.Level == 0
-                                   ? SingletonMonoBehaviour<HintManager>.Instance.HintButtonImage.First()
-                                   : SingletonMonoBehaviour<HintManager>.Instance.HintButtonImage.Last();
+                                   ? HintManager.Instance.HintButtonImage.First()
+                                   : HintManager.Instance.HintButtonImage.Last();
         }
     }
 }

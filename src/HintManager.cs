@@ -71,7 +71,7 @@ public class HintManager : SingletonMonoBehaviour<HintManager> {
     public void ShowHint() {
         // 5秒後にインタースティシャル広告を表示可能に(連続でインタースティシャル広告が表示されるのを防ぐ)
         Observable.Timer(TimeSpan.FromSeconds(5))
-                  .Subscribe(_ => { SingletonMonoBehaviour<AdManager>.Instance.CanShowInterstital = true; })
+                  .Subscribe(_ => { AdManager.Instance.CanShowInterstital = true; })
                   .AddTo(this);
 
         var hint = GameManager.Storage.HintDataList[DataManager.ChapterNumber]; // ヒントデータの取得
@@ -113,7 +113,7 @@ public class HintManager : SingletonMonoBehaviour<HintManager> {
         // The same object is written back and saved, so the level survives a restart.
         GameManager.Storage.HintDataList[DataManager.ChapterNumber] = hint;
 
-        SingletonMonoBehaviour<GameManager>.Instance.SaveStorage();
+        GameManager.Instance.SaveStorage();
 
         // firebase用
         FirebaseManager.WatchAd("Hint", hint.Level == 1 ? "First" : "Answer");
@@ -123,7 +123,7 @@ public class HintManager : SingletonMonoBehaviour<HintManager> {
     public void OnHintButton() {
         // Interstitials are blocked while the hint flow runs; ShowHint unblocks them 5 s after
         // success, and a No or a failed video at once.
-        SingletonMonoBehaviour<AdManager>.Instance.CanShowInterstital = false;
+        AdManager.Instance.CanShowInterstital = false;
 
         var hint = GameManager.Storage.HintDataList[DataManager.ChapterNumber]; // ヒントデータの取得
 
@@ -144,10 +144,10 @@ public class HintManager : SingletonMonoBehaviour<HintManager> {
         if (_dialogCanvas) {
             // Shows a confirmation first; the reward video starts only after "Yes".
             Dialog.ShowAsObservable(_dialogCanvas, message, "はい", "いいえ")
-                  .Do(dialog => dialog.OnClickNoAsObservable.Subscribe(_ => { SingletonMonoBehaviour<AdManager>.Instance.CanShowInterstital = true; }))
+                  .Do(dialog => dialog.OnClickNoAsObservable.Subscribe(_ => { AdManager.Instance.CanShowInterstital = true; }))
                   .SelectMany(dialog => dialog.OnClickYesAsObservable)
                   .Subscribe(__ => {
-                      SingletonMonoBehaviour<AdManager>.Instance.GoogleAds.RewardVideo.ShowRewardMovieAsObservable()
+                      AdManager.Instance.GoogleAds.RewardVideo.ShowRewardMovieAsObservable()
                                                        .DoOnError(error => {
                                                                       // Unknown error messages produce a dialog with empty
                                                                       // text.
@@ -167,12 +167,12 @@ public class HintManager : SingletonMonoBehaviour<HintManager> {
 
                                                                       Dialog.ShowAsObservable(_dialogCanvas, errorMessage, "OK").Subscribe();
                                                                   })
-                                                       .Subscribe(_ => { ShowHint(); }, error => { SingletonMonoBehaviour<AdManager>.Instance.CanShowInterstital = true; });
+                                                       .Subscribe(_ => { ShowHint(); }, error => { AdManager.Instance.CanShowInterstital = true; });
                   });
         } else {
             // With no dialog canvas the video plays straight away, and error dialogs get a null
             // parent.
-            SingletonMonoBehaviour<AdManager>.Instance.GoogleAds.RewardVideo.ShowRewardMovieAsObservable()
+            AdManager.Instance.GoogleAds.RewardVideo.ShowRewardMovieAsObservable()
                                              .DoOnError(error => {
                                                             var errorMessage = string.Empty;
 
@@ -190,7 +190,7 @@ public class HintManager : SingletonMonoBehaviour<HintManager> {
 
                                                             Dialog.ShowAsObservable(_dialogCanvas, errorMessage, "OK").Subscribe();
                                                         })
-                                             .Subscribe(_ => { ShowHint(); }, error => { SingletonMonoBehaviour<AdManager>.Instance.CanShowInterstital = true; });
+                                             .Subscribe(_ => { ShowHint(); }, error => { AdManager.Instance.CanShowInterstital = true; });
         }
     }
 }

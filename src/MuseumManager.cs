@@ -99,7 +99,7 @@ public class MuseumManager : MonoBehaviour {
         
         // Unlock saves, shows the panel and reloads itself, so the caller's later Show and Load
         // repeat that work.
-        SingletonMonoBehaviour<GameManager>.Instance.SaveStorage();
+        GameManager.Instance.SaveStorage();
 
         _museumPanel.Show(_imageList.Find(image => image.name == data.ImageName));
 
@@ -140,7 +140,7 @@ public class MuseumManager : MonoBehaviour {
                               // The count is spent before unlocking; the branch is entered only
                               // when it is above 0.
                               GameManager.Storage.MuseumUnlockCount--;
-                              SingletonMonoBehaviour<GameManager>.Instance.SaveStorage();
+                              GameManager.Instance.SaveStorage();
                               Unlock(selectData);
                               _museumPanel.Show(_imageList.Find(image => image.name == selectData.ImageName));
                               Load();
@@ -154,10 +154,10 @@ public class MuseumManager : MonoBehaviour {
                           .SelectMany(dialog => dialog.OnClickYesAsObservable)
                           .Subscribe(__ => {
                               // インタースティシャル広告を表示しないように
-                              SingletonMonoBehaviour<AdManager>.Instance.CanShowInterstital = false;
+                              AdManager.Instance.CanShowInterstital = false;
 
                               // リワード広告を表示
-                              SingletonMonoBehaviour<AdManager>.Instance.GoogleAds.RewardVideo
+                              AdManager.Instance.GoogleAds.RewardVideo
                                                                .ShowRewardMovieAsObservable()
                                                                .DoOnError(error => {
                                                                    var errorMessage = string.Empty;
@@ -183,11 +183,7 @@ public class MuseumManager : MonoBehaviour {
                                                                    Observable.Timer(TimeSpan.FromSeconds(5))
                                                                              .Subscribe(t =>
                                                                                         {
-                                                                                            SingletonMonoBehaviour<
-                                                                                                        AdManager>.
-                                                                                                   Instance.
-                                                                                                   CanShowInterstital
-                                                                                                = true;
+                                                                                            AdManager.Instance.CanShowInterstital = true;
                                                                                         })
                                                                              .AddTo(this);
 
@@ -196,8 +192,7 @@ public class MuseumManager : MonoBehaviour {
                                                                    
                                                                    // 回数を3回にする
                                                                    GameManager.Storage.MuseumUnlockCount = 3;
-                                                                   SingletonMonoBehaviour<GameManager>.Instance
-                                                                                                      .SaveStorage();
+                                                                   GameManager.Instance.SaveStorage();
                                                                    // Only the footer is refreshed, so the rows keep
                                                                    // their old state until the next Load.
                                                                    _txtFooter.text = $"条件を達成すると資料を解禁することができます（{GameManager.Storage.MuseumUnlockCount}/{3}）";
@@ -210,7 +205,7 @@ public class MuseumManager : MonoBehaviour {
                                                                          .Subscribe();
                                                                }, error => {
                                                                    // 失敗したらすぐにインタースティシャル広告を表示可能に
-                                                                   SingletonMonoBehaviour<AdManager>.Instance.CanShowInterstital = true;
+                                                                   AdManager.Instance.CanShowInterstital = true;
                                                                });
                           });
                 }

@@ -18,7 +18,7 @@ public class TitleManager : MonoBehaviour
         IsInitialized = true;
         // AddTo cancels the 5 s ad enable if the title is destroyed first.
         Observable.Timer(TimeSpan.FromSeconds(5))
-            .Subscribe(_ => SingletonMonoBehaviour<AdManager>.Instance.CanShowInterstital = true)
+            .Subscribe(_ => AdManager.Instance.CanShowInterstital = true)
             .AddTo(this);
     }
 }
