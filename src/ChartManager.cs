@@ -171,8 +171,8 @@ public class ChartManager : MonoBehaviour
                     list = GameManager.Storage.ProgressDataList.FindAll(p => PieceChapters.Contains(p.ChapterNumber));
                     total += list.Count;
                     num = list.FindAll(p => p.IsCompleted).Count;
-                    // The 3 is the token maximum that the reward handler restores.
-                    _txtFooter.text = $"条件を達成するとシナリオを解禁することができます（{GameManager.Storage.PieceUnlockCount}/{3}）";
+                    // RewardUnlockMaxCount is the token maximum that the reward handler restores.
+                    _txtFooter.text = $"条件を達成するとシナリオを解禁することができます（{GameManager.Storage.PieceUnlockCount}/{GameManager.RewardUnlockMaxCount}）";
                     break;
                 case 2:
                     list = GameManager.Storage.ProgressDataList.FindAll(p => FoxChapters.Contains(p.ChapterNumber) || LabyrinthChapters.Contains(p.ChapterNumber));
@@ -283,7 +283,7 @@ public class ChartManager : MonoBehaviour
             // 解禁可能ならピース解禁
             if (PieceChapters.Contains(data.ChapterNumber) && isReleasable && 0 < GameManager.Storage.PieceUnlockCount)
             {
-                var title = $"このシナリオを解禁してプレイしますか？（{GameManager.Storage.PieceUnlockCount}/{3}）";
+                var title = $"このシナリオを解禁してプレイしますか？（{GameManager.Storage.PieceUnlockCount}/{GameManager.RewardUnlockMaxCount}）";
                 Dialog.ShowAsObservable(_canvas, title, "はい", "いいえ")
                 .SelectMany(dialog => dialog.OnClickYesAsObservable)
                 .Subscribe(_ =>
@@ -339,10 +339,10 @@ public class ChartManager : MonoBehaviour
                         FirebaseManager.WatchAd("Chart", "PieceUnlock");
                         // A reward always sets the tokens back to the maximum of 3 rather than
                         // adding to them.
-                        GameManager.Storage.PieceUnlockCount = 3;
+                        GameManager.Storage.PieceUnlockCount = GameManager.RewardUnlockMaxCount;
                         GameManager.Instance.SaveStorage();
-                        _txtFooter.text = $"条件を達成するとシナリオを解禁することができます（{GameManager.Storage.PieceUnlockCount}/{3}）";
-                        var message = $"シナリオ解禁数が増えました。（{GameManager.Storage.PieceUnlockCount}/{3}）";
+                        _txtFooter.text = $"条件を達成するとシナリオを解禁することができます（{GameManager.Storage.PieceUnlockCount}/{GameManager.RewardUnlockMaxCount}）";
+                        var message = $"シナリオ解禁数が増えました。（{GameManager.Storage.PieceUnlockCount}/{GameManager.RewardUnlockMaxCount}）";
                         Dialog.ShowAsObservable(_canvas, message, "はい").Subscribe();
                     }, error => AdManager.Instance.CanShowInterstital = true);
                 });

@@ -115,8 +115,8 @@ public class MuseumManager : MonoBehaviour {
             Destroy(tran.gameObject);
         }
 
-        // The footer always shows the maximum as the fixed 3.
-        _txtFooter.text = $"条件を達成すると資料を解禁することができます（{GameManager.Storage.MuseumUnlockCount}/{3}）";
+        // The footer always shows the maximum, RewardUnlockMaxCount.
+        _txtFooter.text = $"条件を達成すると資料を解禁することができます（{GameManager.Storage.MuseumUnlockCount}/{GameManager.RewardUnlockMaxCount}）";
 
         // 生成
         GameManager.Storage.MuseumDataList.ToObservable().Subscribe(data => {
@@ -132,7 +132,7 @@ public class MuseumManager : MonoBehaviour {
                 // 条件を達成している場合
                 else if (selectData.IsConditionClear() && 0 < GameManager.Storage.MuseumUnlockCount) {
                     var message =
-                        $"この資料を見ますか？（{GameManager.Storage.MuseumUnlockCount}/{3}）";
+                        $"この資料を見ますか？（{GameManager.Storage.MuseumUnlockCount}/{GameManager.RewardUnlockMaxCount}）";
 
                     Dialog.ShowAsObservable(_canvas, message, "はい", "いいえ")
                           .SelectMany(dialog => dialog.OnClickYesAsObservable)
@@ -191,15 +191,15 @@ public class MuseumManager : MonoBehaviour {
                                                                    FirebaseManager.WatchAd("Museum", "Unlock");
                                                                    
                                                                    // 回数を3回にする
-                                                                   GameManager.Storage.MuseumUnlockCount = 3;
+                                                                   GameManager.Storage.MuseumUnlockCount = GameManager.RewardUnlockMaxCount;
                                                                    GameManager.Instance.SaveStorage();
                                                                    // Only the footer is refreshed, so the rows keep
                                                                    // their old state until the next Load.
-                                                                   _txtFooter.text = $"条件を達成すると資料を解禁することができます（{GameManager.Storage.MuseumUnlockCount}/{3}）";
+                                                                   _txtFooter.text = $"条件を達成すると資料を解禁することができます（{GameManager.Storage.MuseumUnlockCount}/{GameManager.RewardUnlockMaxCount}）";
                                                                    
                                                                    // 表示
                                                                    var message =
-                                                                       $"資料解禁数が増えました。（{GameManager.Storage.MuseumUnlockCount}/{3}）";
+                                                                       $"資料解禁数が増えました。（{GameManager.Storage.MuseumUnlockCount}/{GameManager.RewardUnlockMaxCount}）";
 
                                                                    Dialog.ShowAsObservable(_canvas, message, "はい")
                                                                          .Subscribe();

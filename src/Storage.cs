@@ -21,7 +21,7 @@ public class Storage {
         this.HintDataList = new List<Hint>();
         this.IsHintButtionActive = false;
         this.MuseumDataList = new List<MuseumData>();
-        this.PieceUnlockCount = 3;
-        this.MuseumUnlockCount = 3;
+        this.PieceUnlockCount = GameManager.RewardUnlockMaxCount;
+        this.MuseumUnlockCount = GameManager.RewardUnlockMaxCount;
     }
 }
