@@ -253,7 +253,7 @@ public class ChartManager : MonoBehaviour
     /// シナリオ開始前に現在のシナリオ中断の確認を挟む
     /// </summary>
     /// <param name="onStart"></param>
-    void CheckNewScinarioStart(System.Action onStart)
+    void CheckNewScenarioStart(System.Action onStart)
     {
         // With no Utage engine in the scene no scenario is running, so the chapter starts without
         // asking.
@@ -365,7 +365,7 @@ public class ChartManager : MonoBehaviour
 
             if (isMakePanel)
             {
-                CheckNewScinarioStart(() => {
+                CheckNewScenarioStart(() => {
                     var title = "動画を見ると正解ルートから開始することができます。見ますか？";
                     Dialog.ShowAsObservable(_canvas, title, "はい", "いいえ")
                     .Subscribe(dialog => 
@@ -432,7 +432,7 @@ public class ChartManager : MonoBehaviour
             }
             else
             {
-                CheckNewScinarioStart(() => {
+                CheckNewScenarioStart(() => {
                     // Firebase シナリオ開始
                     FirebaseManager.WatchAd("Chart", "ChapterStart");
                     GameManager.Instance.CallScenario(CallScenario.Mode.StartLabel, data.Label);

@@ -23,9 +23,9 @@ public class Dialog : MonoBehaviour
 	public static IObservable<Dialog> ShowAsObservable(Transform parent, string title, string yes = "", string no = "")
 	{
 		// キャッシュがある場合は即時返す
-		if (DialogPrefabChache != null)
+		if (DialogPrefabCache != null)
 		{
-			var dialog = Instantiate<Dialog>(DialogPrefabChache, parent);
+			var dialog = Instantiate<Dialog>(DialogPrefabCache, parent);
 			dialog.transform.localScale = Vector3.one;
 			dialog._txtTitle.text = title;
 
@@ -66,12 +66,12 @@ public class Dialog : MonoBehaviour
 				.Select(operation => operation.asset as Dialog)
 				.SelectMany(dialogPrefab =>
 				{
-					DialogPrefabChache = dialogPrefab;
+					DialogPrefabCache = dialogPrefab;
 					// This recursion now takes the cached branch, so it happens once per load.
 					return ShowAsObservable(parent, title, yes, no);
 				});
 		}
 	}
 
-	private static Dialog DialogPrefabChache = null;
+	private static Dialog DialogPrefabCache = null;
 }

@@ -57,21 +57,21 @@ public class EventDeadEnd : MonoBehaviour
 					AdManager.Instance.GoogleAds.RewardVideo.ShowRewardMovieAsObservable()
 					.DoOnError(error =>
 					{
-						var errorStrig = string.Empty;
+						var errorString = string.Empty;
 						// Error messages other than these leave the text empty, so an untitled
 						// dialog with only OK is shown.
 						switch (error.Message)
 						{
 							case "FailedToReceiveAd":
 							case "IsNotLoadedRewardMovie":
-								errorStrig = "広告準備中です\nもう一度お試しください";
+								errorString = "広告準備中です\nもう一度お試しください";
 								break;
 							case "NetworkNotReachable":
-								errorStrig = "電波状況をお確かめください";
+								errorString = "電波状況をお確かめください";
 								break;
 						}
 
-						Dialog.ShowAsObservable(canvasObj, errorStrig, "OK", null).Subscribe();
+						Dialog.ShowAsObservable(canvasObj, errorString, "OK", null).Subscribe();
 					}).Subscribe(__ =>
 					{
 						Observable.Timer(System.TimeSpan.FromSeconds(5)).Subscribe(t =>

@@ -35,7 +35,7 @@ public class GameManager : SingletonMonoBehaviour<GameManager>
     {
         _storage = new Storage();
 
-        // The sceneLoaded hook is subscribed after loading, and CallScenarioCorotine waits on the
+        // The sceneLoaded hook is subscribed after loading, and CallScenarioCoroutine waits on the
         // flag that OnSceneLoaded sets.
         LoadStorage();
 
@@ -54,10 +54,10 @@ public class GameManager : SingletonMonoBehaviour<GameManager>
         DataManager.CallLabel = label;
 
         // The coroutine reads the DataManager fields set above after the game scene loads.
-        StartCoroutine(CallScenarioCorotine());
+        StartCoroutine(CallScenarioCoroutine());
     }
 
-    private IEnumerator CallScenarioCorotine()
+    private IEnumerator CallScenarioCoroutine()
     {
         // 初期化
         IsSceneLoaded = false;

@@ -242,14 +242,14 @@ public class UtageRecieveMessage : MonoBehaviour
         onEndEdit = text =>
         {
             _inputField.onEndEdit.RemoveListener(onEndEdit);
-            OnEndEditInputFiled(command.Arg2, text);
+            OnEndEditInputField(command.Arg2, text);
             _inputField.gameObject.SetActive(false);
             command.IsWait = false;
         };
         _inputField.onEndEdit.AddListener(onEndEdit);
     }
 
-    void OnEndEditInputFiled(string paramName, string text)
+    void OnEndEditInputField(string paramName, string text)
     {
         if (!engine.Param.TrySetParameter(paramName, text))
         {

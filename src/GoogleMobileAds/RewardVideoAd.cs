@@ -19,7 +19,7 @@ namespace GoogleMobileAds {
             _rewardBasedVideoAd.OnAdOpening        += HandleOnAdOpened;
             // The reward flag is reset when playback starts, so each view must earn its own
             // reward.
-            _rewardBasedVideoAd.OnAdStarted        += HandleOnAdStared;
+            _rewardBasedVideoAd.OnAdStarted        += HandleOnAdStarted;
             _rewardBasedVideoAd.OnAdRewarded       += HandleOnAdRewarded;
             _rewardBasedVideoAd.OnAdClosed         += HandleOnAdClosed;
             _rewardBasedVideoAd.OnAdLeavingApplication += HandleOnAdLeavingApplication;
@@ -37,7 +37,7 @@ namespace GoogleMobileAds {
             _rewardBasedVideoAd.LoadAd(request, UnitAdId);
         }
 
-        private void HandleOnAdStared(object sender, EventArgs args) {
+        private void HandleOnAdStarted(object sender, EventArgs args) {
             _isRewardProvide = false;
             Debug.Log("HandleAdOpened event received");
         }
