@@ -278,7 +278,7 @@ public class ChartManager : MonoBehaviour
                 return;
             }
             // 解禁条件を満たしているか
-            int checkChapter = PieceReleaseConditions.Find(c => c.ChapterNumber == data.ChapterNumber).DeadEndChapterNumber;
+            int checkChapter = pieceCondition.DeadEndChapterNumber;
             var isReleasable = (!pieceCondition.IsClearCondition() && GameManager.Storage.ProgressDataList.Find(p => p.ChapterNumber == checkChapter).IsDeadEnd) || (pieceCondition.IsClearCondition() && IsNormalCleared);
             // 解禁可能ならピース解禁
             if (PieceChapters.Contains(data.ChapterNumber) && isReleasable && 0 < GameManager.Storage.PieceUnlockCount)
